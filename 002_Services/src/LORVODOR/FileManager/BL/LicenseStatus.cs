@@ -1,0 +1,9 @@
+namespace LORVODOR.FileManager.BL
+{
+    public enum LicenseStatus
+    {
+        Invalid,
+        Active,
+        MachineNotRegistered
+    }
+}
