@@ -1,4 +1,3 @@
-using LORVODOR.FileManager.GUI.Properties;
 using Syncfusion.SfSkinManager;
 using System;
 using System.Diagnostics;

@@ -99,6 +99,14 @@ namespace LORVODOR.FileManager.GUI.BlockBrowser
         {
             _viewModel.RefreshLayout();
         }
+
+        /// <summary>
+        /// A tile dragged out of the tile view goes to the CAD host.
+        /// </summary>
+        private void BlocksTileView_OnMouseLeave(object sender, MouseEventArgs e)
+        {
+            if (e.LeftButton == MouseButtonState.Pressed) _viewModel.DragSelectedBlock();
+        }
         
         #endregion
     }

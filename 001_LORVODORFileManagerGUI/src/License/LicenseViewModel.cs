@@ -50,7 +50,7 @@ public partial class LicenseViewModel : ObservableObject
             var result = await _licenseService.ActiveDevice(LicenseKey);
 
             // Handle Success Case explicitly
-            if (result != null && result.Status == LicenseStatus.Valid)
+            if (result != null && result.Status == BL.LicenseStatus.Active)
             {
                 string message = "License activation successful! ";
                 if (result.Expiry != null)

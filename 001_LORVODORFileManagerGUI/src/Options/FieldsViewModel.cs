@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using MvvmHelpers;
 using System.Linq;
 using Shared.Extensions;
+using ObservableObject = CommunityToolkit.Mvvm.ComponentModel.ObservableObject;
 
 public partial class FieldsViewModel : ObservableObject
 {

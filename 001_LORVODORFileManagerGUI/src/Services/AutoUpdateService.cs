@@ -20,7 +20,7 @@ public static class AutoUpdateService
             // The updater is expected two folder levels up from the assembly's own folder.
             var executablePath = Directory.GetParent(Assembly.GetExecutingAssembly().Location)?.Parent?.FullName;
 
-            if (BlockBrowser.Active.IsAutoCADPlugin)
+            if (Shared.BlockBrowser.Active.IsAutoCADPlugin)
             {
                 // When running as a plugin, the updater is taken from the shared plugin bundle
                 // folder instead.

@@ -295,16 +295,52 @@ public partial class BlockLibraryViewModel : ObservableRecipient
         return (newBlocks.Select(b => new BlockViewModel(b, Categories, SubCategories1, SubCategories2, CustomFields)).ToList(), existingBlocks);
     }
     
+    /// <summary> Blocks whose field named before ';' (Category, SubCategory1, SubCategory2 or a custom
+    /// field) contains the text after it, ignoring case; text without ';' searches the labels.
+    /// </summary>
+    public List<BlockViewModel> Search(string text)
+    {
+        var parts = text.Split(';', 2);
+        Func<BlockViewModel, string?> field = parts.Length == 1 ? b => b.Label : parts[0] switch
+        {
+            "Category" => b => b.Category,
+            "SubCategory1" => b => b.SubCategory1,
+            "SubCategory2" => b => b.SubCategory2,
+            var name => b => b.CustomFields.FirstOrDefault(c => c.Tag.Name == name)?.Value
+        };
+        return Blocks.Where(b => field(b)?.Contains(parts[^1], StringComparison.OrdinalIgnoreCase) == true).ToList();
+    }
+
+    /// <summary> Applies a Rescan: deleted blocks leave their folders, new blocks join the folder that
+    /// holds them, made first with the folders on its way, and folders that no longer exist go.
+    /// </summary>
+    public void ApplyScanResult(List<BlockViewModel> newBlocks, List<BlockViewModel> deletedBlocks)
+    {
+        foreach (var block in deletedBlocks) FindBlockFolder(block.FullPath)?.Blocks.Remove(block);
+        foreach (var block in newBlocks)
+        {
+            if (FindBlockFolder(block.FullPath) == null)
+            {
+                var folderPaths = Folders.Concat(Folders.SelectMany(f => f.GetAllSubFolders())).Select(f => f.FullPath);
+                // Each missing folder joins its parent, the one before it on the way.
+                foreach (var path in new FolderHierarchyFinder().FindHierarchy(folderPaths, Path.GetDirectoryName(block.FullPath)))
+                    FindBlockFolder(path)?.SubFolders.Add(new FolderViewModel(new Folder(path), Categories, SubCategories1, SubCategories2, CustomFields));
+            }
+            FindBlockFolder(block.FullPath)?.Blocks.Add(block);
+        }
+        foreach (var folder in Folders) folder.RemoveNonExistingSubFolders();
+    }
+
     /// <summary> Serialize - 라이브러리 저장 (Entities의 Serialize 호출)
     /// </summary>
 
     internal void Serialize(string savingPath)
     {
         // 블록의 필드 값을 Entities의 블록 모델에 반영
-        var blocks = Model.Blocks;
         var blocksViewModel = Blocks;
-        // Model blocks and view-model blocks are paired by index, so both must enumerate in the
-        // same order. When the counts differ, only the shorter common prefix is copied.
+        // Each view-model block is paired with its own model block. Excluded folders list no
+        // blocks, so their blocks keep what their models hold.
+        var blocks = blocksViewModel.Select(b => b.Model).ToList();
         for (int i = 0; i < blocks.Count; i++)
         {
             if (i >= blocksViewModel.Count) break; // 블록 개수가 다를 수 있음

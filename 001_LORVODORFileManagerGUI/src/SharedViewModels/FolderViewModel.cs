@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using LORVODOR.FileManager.Entities;
 using CommunityToolkit.Mvvm.ComponentModel;
 using MvvmHelpers;
+using ObservableObject = CommunityToolkit.Mvvm.ComponentModel.ObservableObject;
 
 namespace LORVODOR.FileManager.GUI.SharedViewModels;
 
