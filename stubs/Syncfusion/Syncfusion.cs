@@ -251,6 +251,15 @@ namespace Syncfusion.UI.Xaml.Grid
 
         internal bool IsEditingCell { get; private set; }
 
+        /// <summary>
+        /// The new-item row is no item of the source, so it is never left selected.
+        /// </summary>
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
+        {
+            base.OnSelectionChanged(e);
+            if (SelectedItem == CollectionView.NewItemPlaceholder) UnselectAll();
+        }
+
         protected override void OnBeginningEdit(DataGridBeginningEditEventArgs e)
         {
             base.OnBeginningEdit(e);

@@ -47,9 +47,10 @@ public partial class BlockBrowserViewModel : ObservableRecipient
         Messenger.Register<BlockBrowserViewModel, SaveLibraryMessage>(this, (r, _) => r.SaveProject(false));
         Messenger.Register<BlockBrowserViewModel, ThemeChangedMessage, int>(this, 0, (r, m) => r.ApplyTheme(m.Value));
 
+        // Closed once shown, which ends the program, or only this window in a CAD host.
         if (!CheckLicense())
         {
-            Application.Current.Shutdown();
+            window.Dispatcher.BeginInvoke(window.Close);
             return;
         }
 
