@@ -343,7 +343,6 @@ public partial class BlockLibraryViewModel : ObservableRecipient
         var blocks = blocksViewModel.Select(b => b.Model).ToList();
         for (int i = 0; i < blocks.Count; i++)
         {
-            if (i >= blocksViewModel.Count) break; // 블록 개수가 다를 수 있음
             
             var blockViewModel = blocksViewModel[i];
             var block = blocks[i];
