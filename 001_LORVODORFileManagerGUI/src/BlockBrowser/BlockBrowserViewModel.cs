@@ -187,9 +187,7 @@ public partial class BlockBrowserViewModel : ObservableRecipient
 
         if (new ScanResultWindow(newBlocks, deletedBlocks) { Owner = _window }.ShowDialog() != true) return;
         Library.ApplyScanResult(newBlocks, deletedBlocks);
-        var folder = SelectedFolder;
-        SelectedFolder = null;
-        SelectedFolder = folder;
+        RefreshLayout();
     }
 
     [RelayCommand]

@@ -340,12 +340,10 @@ public partial class BlockLibraryViewModel : ObservableRecipient
         var blocksViewModel = Blocks;
         // Each view-model block is paired with its own model block. Excluded folders list no
         // blocks, so their blocks keep what their models hold.
-        var blocks = blocksViewModel.Select(b => b.Model).ToList();
-        for (int i = 0; i < blocks.Count; i++)
+        for (int i = 0; i < blocksViewModel.Count; i++)
         {
-            
             var blockViewModel = blocksViewModel[i];
-            var block = blocks[i];
+            var block = blockViewModel.Model;
             
             // 블록의 카테고리, 서브카테고리를 업데이트
             if (block.Category != null) block.Category.Name = blockViewModel.Category;
