@@ -75,6 +75,9 @@ public class LicenseTests
         IEncryptionService service = new EncryptionService();
 
         Assert.Equal("{\"Key\":\"ABC\"}", service.Decrypt(service.Encrypt("{\"Key\":\"ABC\"}")));
+        IEncryptionService other = new EncryptionService("ANOTHER_SECRET_KEY_24CHR");
+        Assert.NotEqual(service.Encrypt("ABC"), other.Encrypt("ABC"));
+        Assert.Equal("ABC", other.Decrypt(other.Encrypt("ABC")));
     }
 
     [Fact]

@@ -9,10 +9,10 @@ namespace LORVODOR.FileManager.BL.Services
     {
         private const string SecretKey = "YOUR_SECRET_KEY_24_CHARS";
 
-        public static string Encrypt(string plainText)
+        public static string Encrypt(string plainText, byte[] key = null)
         {
             using var aes = Aes.Create();
-            aes.Key = Encoding.UTF8.GetBytes(SecretKey);
+            aes.Key = key ?? Encoding.UTF8.GetBytes(SecretKey);
             aes.IV = new byte[16]; // Initialization Vector (IV)
 
             ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
@@ -25,10 +25,10 @@ namespace LORVODOR.FileManager.BL.Services
             return Convert.ToBase64String(ms.ToArray());
         }
 
-        public static string Decrypt(string encryptedText)
+        public static string Decrypt(string encryptedText, byte[] key = null)
         {
             using var aes = Aes.Create();
-            aes.Key = Encoding.UTF8.GetBytes(SecretKey);
+            aes.Key = key ?? Encoding.UTF8.GetBytes(SecretKey);
             aes.IV = new byte[16]; // Initialization Vector (IV)
 
             ICryptoTransform decryptor = aes.CreateDecryptor(aes.Key, aes.IV);

@@ -14,12 +14,12 @@ namespace LORVODOR.FileManager.BL.Services
 
         public string Encrypt(string plainText)
         {
-            return EncryptionHelper.Encrypt(plainText);
+            return EncryptionHelper.Encrypt(plainText, secretKeyBytes);
         }
 
         public string Decrypt(string encryptedText)
         {
-            return EncryptionHelper.Decrypt(encryptedText);
+            return EncryptionHelper.Decrypt(encryptedText, secretKeyBytes);
         }
     }
 }

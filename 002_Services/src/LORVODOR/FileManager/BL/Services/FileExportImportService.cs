@@ -128,7 +128,7 @@ namespace LORVODOR.FileManager.BL.Services
                     for (int i = 5; i < headers.Count; i++)
                     {
                         string value = row.Cell(i + 1).GetString();
-                        if (!string.IsNullOrEmpty(value))
+                        if (!string.IsNullOrEmpty(value) || block.CustomFields.Any(f => f.Tag?.Name == headers[i])) // an emptied cell clears the value
                         {
                             var existingField = block.CustomFields.FirstOrDefault(f => f.Tag?.Name == headers[i]);
                             if (existingField != null)
