@@ -27,6 +27,9 @@ public class EntitiesTests
         var block = library.Blocks.Single(b => b.FullPath == nested);
         Assert.Equal(Path.Combine("A", "B"), block.RelativePath);
         Assert.Equal(2, library.Blocks.Count);
+        library.ReloadFolders();
+        Assert.Single(library.Folders);
+        Assert.Equal(2, library.Blocks.Count);
     }
 
     [Fact]
@@ -57,6 +60,10 @@ public class EntitiesTests
 
         Assert.True(PropertyComparer.ArePropertiesEqualUsingJson(library, reopened));
         Assert.Equal("matt", reopened.Blocks[0].CustomFields[0].Value);
+        var reopenedBlock = reopened.Blocks[0];
+        Assert.True(PropertyComparer.ArePropertiesEqual(library.Blocks[0], reopenedBlock));
+        reopenedBlock.CustomFields[0].Value = "gloss";
+        Assert.False(PropertyComparer.ArePropertiesEqual(library.Blocks[0], reopenedBlock));
     }
 
     [Fact]

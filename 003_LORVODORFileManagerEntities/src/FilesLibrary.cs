@@ -66,8 +66,9 @@ namespace LORVODOR.FileManager.Entities
         /// </summary>
         public void ReloadFolders()
         {
-            // Appends one root Folder for FolderPath to Folders. The root's relative path is
+            // Replaces Folders with one root Folder for FolderPath. The root's relative path is
             // empty.
+            Folders.Clear();
             PopulateFolders(FolderPath, Folders, "");
         }
 

@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Reflection;
 using Newtonsoft.Json;
 
@@ -42,8 +43,8 @@ namespace LORVODOR.FileManager.Entities.Services
         }
 
         /// <summary>
-        /// Value types and strings use Equals. Arrays must match in length and element by element.
-        /// Anything else goes through ArePropertiesEqual.
+        /// Value types and strings use Equals. Arrays and lists must match in length and element by
+        /// element. Anything else goes through ArePropertiesEqual with its own type.
         /// </summary>
         private static bool AreValuesEqual(Type type, object value1, object value2)
         {
@@ -57,16 +58,16 @@ namespace LORVODOR.FileManager.Entities.Services
             }
 
             // Si es una lista o arreglo, comparar cada elemento
-            if (type.IsArray)
+            if (typeof(IList).IsAssignableFrom(type))
             {
-                var array1 = (Array)value1;
-                var array2 = (Array)value2;
+                var array1 = (IList)value1;
+                var array2 = (IList)value2;
 
-                if (array1.Length != array2.Length) return false;
+                if (array1.Count != array2.Count) return false;
 
-                for (int i = 0; i < array1.Length; i++)
+                for (int i = 0; i < array1.Count; i++)
                 {
-                    if (!AreValuesEqual(type.GetElementType(), array1.GetValue(i), array2.GetValue(i)))
+                    if (!AreValuesEqual(array1[i]?.GetType(), array1[i], array2[i]))
                     {
                         return false;
                     }
@@ -76,7 +77,8 @@ namespace LORVODOR.FileManager.Entities.Services
             }
             
             // Si es una clase, hacer comparación recursiva
-            return ArePropertiesEqual(value1, value2);
+            return (bool)typeof(PropertyComparer).GetMethod(nameof(ArePropertiesEqual))
+                .MakeGenericMethod(type).Invoke(null, new[] { value1, value2 });
         }
     }
 }
