@@ -124,6 +124,10 @@ public class BlockLibraryViewModelTests
         Assert.Same(newBlocks.Single(), library.FindBlockFolder(added)!.Blocks.Single());
         Assert.Equal([added], library.Model.Blocks.Select(b => b.FullPath));
         Assert.Equal(Path.Combine(folder.Root, "A", "B"), library.Model.Folders.Single().SubFolders.Single().SubFolders.Single().FullPath);
+        Assert.True(library.HasUnsavedChanges);
+        library.HasUnsavedChanges = false;
+        newBlocks.Single().Category = "steel";
+        Assert.True(library.HasUnsavedChanges);
     }
 
     [Fact]

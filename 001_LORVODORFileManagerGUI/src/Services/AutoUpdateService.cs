@@ -28,7 +28,7 @@ public static class AutoUpdateService
                     @"Autodesk\ApplicationPlugins\LORVODORPlugins.bundle");
             }
 
-            var process = new Process();
+            using var process = new Process();
             process.StartInfo.FileName = executablePath + "\\updater.exe";
             process.StartInfo.Arguments = checkOnly ? "/justcheck" : "/checknow";
             process.Start();

@@ -138,9 +138,8 @@ public partial class BlockLibraryViewModel : ObservableRecipient
     private void RegisterFoldersEvents()
     {
         Folders.CollectionChanged += Folders_CollectionChanged;
-        // Only top-level folder block collections are observed; blocks in subfolders are hooked by
-        // the loop below but their collections are not.
-        foreach (var folder in Folders) folder.Blocks.CollectionChanged += Blocks_CollectionChanged;
+        // The block collections of every folder, subfolders included, are observed.
+        foreach (var folder in Folders.Concat(Folders.SelectMany(f => f.GetAllSubFolders()))) folder.Blocks.CollectionChanged += Blocks_CollectionChanged;
         // Each call adds new handlers. Calling this again on the same folders would fire
         // HasUnsavedChanges twice, so it runs only on freshly created view models.
         foreach (var block in Folders.SelectMany(f => f.GetAllBlocks()))
@@ -324,7 +323,11 @@ public partial class BlockLibraryViewModel : ObservableRecipient
                 var folderPaths = Folders.Concat(Folders.SelectMany(f => f.GetAllSubFolders())).Select(f => f.FullPath);
                 // Each missing folder joins its parent, the one before it on the way.
                 foreach (var path in new FolderHierarchyFinder().FindHierarchy(folderPaths, Path.GetDirectoryName(block.FullPath)))
-                    FindBlockFolder(path)?.SubFolders.Add(new FolderViewModel(new Folder(path), Categories, SubCategories1, SubCategories2, CustomFields));
+                {
+                    var newFolder = new FolderViewModel(new Folder(path), Categories, SubCategories1, SubCategories2, CustomFields);
+                    newFolder.Blocks.CollectionChanged += Blocks_CollectionChanged;
+                    FindBlockFolder(path)?.SubFolders.Add(newFolder);
+                }
             }
             FindBlockFolder(block.FullPath)?.Blocks.Add(block);
         }
