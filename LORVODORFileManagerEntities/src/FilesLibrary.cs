@@ -127,7 +127,7 @@ namespace LORVODOR.FileManager.Entities
         /// Returns the files added and the files removed relative to the current Folders. Neither
         /// library's folders are changed.
         /// </summary>
-        public (List<Block> variedBlocks, List<Block> oldBlocks) CompareWithFolder(string folderPath,
+        public (List<Block> addedBlocks, List<Block> removedBlocks) CompareWithFolder(string folderPath,
             IEnumerable<FileExtension> extensions)
         {
             var newLib = new FilesLibrary(folderPath) {Extensions = extensions.ToList(), AllowAllExtensions = AllowAllExtensions};

@@ -28,7 +28,7 @@ public partial class BlockBrowserViewModel : ObservableRecipient
 {
     private const string LibraryFilter = "LORVODOR library (*.json)|*.json";
     private const string ExcelFilter = "Excel workbook (*.xlsx)|*.xlsx";
-    private const string SearchResultsName = "Search Results...";
+    public const string SearchResultsName = "Search Results...";
     private const double TileWidth = 160;
 
     private readonly BlockBrowserWindow _window;

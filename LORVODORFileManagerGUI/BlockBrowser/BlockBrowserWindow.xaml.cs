@@ -67,7 +67,7 @@ namespace LORVODOR.FileManager.GUI.BlockBrowser
             // Leave the folder as it is when the event has a source or the search-results folder
             // is shown. Otherwise, setting it to null and back makes the setter see a real change,
             // so the folder is applied again.
-            if (args.Source != null || _viewModel?.SelectedFolder?.Name == "Search Results...")
+            if (args.Source != null || _viewModel?.SelectedFolder?.Name == BlockBrowserViewModel.SearchResultsName)
                 return;
             var folder = _viewModel.SelectedFolder;
             _viewModel.SelectedFolder = null;
@@ -76,7 +76,7 @@ namespace LORVODOR.FileManager.GUI.BlockBrowser
 
         #endregion
 
-        #region Methodes
+        #region Methods
 
         public void WindowKeyDown(object sender, KeyEventArgs e)
         {

@@ -19,8 +19,7 @@ public partial class ScanResultWindow
         SfSkinManager.SetVisualStyle(this,
             ThemeManager.IsLight ? VisualStyles.MaterialLight : VisualStyles.MaterialDark);
         InitializeComponent();
-        // Both lists go to the view model, which gets the window too, presumably so it can close
-        // it.
+        // Both lists go to the view model, which gets the window too, so that it can close it.
         DataContext = new ScanResultViewModel(addedFiles, deletedFiles, this);
     }
 }

@@ -19,8 +19,7 @@ public static class ThemeManager
             _theme = value;
             // Any name other than the light one is stored as dark (1). The setting is saved
             // straight away.
-            var index = value == LightThemeName ? 0 : 1;
-            Shared.Properties.Settings.Default.ThemeIndex = index;
+            Shared.Properties.Settings.Default.ThemeIndex = value == LightThemeName ? 0 : 1;
             Shared.Properties.Settings.Default.Save();
         }
     }

@@ -27,27 +27,27 @@ public partial class SettingsViewModel : ObservableRecipient
     /// <summary>
     /// Any current theme other than "MaterialLight", including none, starts the choice as "Dark".
     /// </summary>
-    private string _selectedTheme = ThemeManager.Theme == "MaterialLight" ? "Light" : "Dark";
+    private string _selectedTheme = ThemeManager.Theme == ThemeManager.LightThemeName ? "Light" : "Dark";
 
     public SettingsViewModel(BlockLibraryViewModel library, Window parentWindow)
     {
         _library = library;
         _parentWindow = parentWindow;
 
-        var s = new LicenseService();
-        s.GetLicenseData(out var result);
+        var licenseService = new LicenseService();
+        licenseService.GetLicenseData(out var cacheObject);
         // With no usable key, status, number and expiry stay null.
-        if (!string.IsNullOrWhiteSpace(result?.Key))
+        if (!string.IsNullOrWhiteSpace(cacheObject?.Key))
         {
             _licenseStatus = "Active";
-            var key = result?.Key;
+            var key = cacheObject?.Key;
             if (key != null)
             {
                 // Stars every character except dashes and the last five, so "ABCD-EFGH-IJKL" shows
                 // as "****-****-IJKL", since the final dash counts among the five.
                 _licenseNumber = string.Concat(key.Select((c, index) => c == '-' || index >= key.Length - 5 ? c : '*'));
             }
-            _licenseExpiry = $"{result?.MainExpiry:g}";
+            _licenseExpiry = $"{cacheObject?.MainExpiry:g}";
         }
 
         // On each theme change, restyles this dialog's window from ThemeManager, not from

@@ -60,14 +60,14 @@ namespace LORVODOR.FileManager.Entities.Services
             // Si es una lista o arreglo, comparar cada elemento
             if (typeof(IList).IsAssignableFrom(type))
             {
-                var array1 = (IList)value1;
-                var array2 = (IList)value2;
+                var list1 = (IList)value1;
+                var list2 = (IList)value2;
 
-                if (array1.Count != array2.Count) return false;
+                if (list1.Count != list2.Count) return false;
 
-                for (int i = 0; i < array1.Count; i++)
+                for (int i = 0; i < list1.Count; i++)
                 {
-                    if (!AreValuesEqual(array1[i]?.GetType(), array1[i], array2[i]))
+                    if (!AreValuesEqual(list1[i]?.GetType(), list1[i], list2[i]))
                     {
                         return false;
                     }

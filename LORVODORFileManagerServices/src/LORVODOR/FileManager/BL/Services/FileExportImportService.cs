@@ -85,10 +85,10 @@ namespace LORVODOR.FileManager.BL.Services
         }
 
         // Import from Excel
-        public (int UpdatedCount, int ColumnCount) UpdateBlocksFromExcel(string filePath, FilesLibrary library)
+        public (int UpdatedCount, int NewFieldCount) UpdateBlocksFromExcel(string filePath, FilesLibrary library)
         {
             int updatedCount = 0;
-            int newCategoryCount = 0;
+            int newFieldCount = 0;
             using var workbook = new XLWorkbook(filePath);
             var worksheet = workbook.Worksheet("LORVODOR-Files") ?? throw new FormatException("Invalid Excel format: Missing 'LORVODOR-Files' sheet.");
             var blocks = library.Blocks;
@@ -106,7 +106,7 @@ namespace LORVODOR.FileManager.BL.Services
                 {
                     var newField = new Field(header);
                     library.CustomFields.Add(newField);
-                    newCategoryCount++;
+                    newFieldCount++;
                 }
             }
 
@@ -148,7 +148,7 @@ namespace LORVODOR.FileManager.BL.Services
                     updatedCount++;
                 }
             }
-            return (updatedCount, newCategoryCount);
+            return (updatedCount, newFieldCount);
         }
 
         // Utility function to find or create a category
