@@ -88,8 +88,7 @@ public partial class BlockLibraryViewModel : ObservableRecipient
     {
         foreach (var folder in folders) 
         {
-            // A folder's own blocks come before its subfolders' blocks, depth-first, which is the
-            // order Serialize relies on when pairing blocks.
+            // A folder's own blocks come before its subfolders' blocks, depth-first.
             allBlocks.AddRange(folder.Blocks); 
             CollectBlocksRecursive(folder.SubFolders, allBlocks); // If subfolders exist, recursively call the method for each subfolder
         }
@@ -340,12 +339,10 @@ public partial class BlockLibraryViewModel : ObservableRecipient
     internal void Serialize(string savingPath)
     {
         // 블록의 필드 값을 Entities의 블록 모델에 반영
-        var blocksViewModel = Blocks;
         // Each view-model block is paired with its own model block. Excluded folders list no
         // blocks, so their blocks keep what their models hold.
-        for (int i = 0; i < blocksViewModel.Count; i++)
+        foreach (var blockViewModel in Blocks)
         {
-            var blockViewModel = blocksViewModel[i];
             var block = blockViewModel.Model;
             
             // 블록의 카테고리, 서브카테고리를 업데이트
